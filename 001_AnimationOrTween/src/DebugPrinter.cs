@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class DebugPrinter : MonoBehaviour {
+	public void OnClick() {
+		Debug.Log("OnClick received by " + this.name);
+	}
+}

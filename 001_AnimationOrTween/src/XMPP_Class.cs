@@ -1,0 +1,6 @@
+using UnityEngine;
+
+
+public class XMPP_Class : MonoBehaviour
+{
+}
