@@ -19,7 +19,8 @@ public class GameManager : MonoBehaviour
         GAME,
         GAME_PAUSE,
         DEATH_PENDING_TOOL_KIT,
-        DIED
+        DIED,
+        NONE
     }
 
     public enum CauseOfDeath
@@ -542,7 +543,7 @@ public class GameManager : MonoBehaviour
     {
         // Calls that arrive while a death is pending or finished are ignored, so several hits in a
         // row open only one tool kit popup.
-        if ( GameManager.Died )
+        if ( Instance.currState == GameState.DEATH_PENDING_TOOL_KIT || Instance.currState == GameState.DIED )
             return;
 
         // The cause is only held here. It is copied to diedFrom when Die confirms the death, so

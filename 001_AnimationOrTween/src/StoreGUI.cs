@@ -102,7 +102,7 @@ public class StoreGUI : GameManaged
         }
 
         if(currChar != 0)
-            LoadCharacter(currChar - 1);
+            SelectCharacter(currChar - 1);
 
 
         // -----------------------------

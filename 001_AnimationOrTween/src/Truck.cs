@@ -299,7 +299,7 @@ public class Truck : GameManaged
 		
 		animController.rotation = Quaternion.LookRotation(move);
 		
-		this.GameManager.GameStatsObj.AddDistanceThisRun(transform.position.z - lastPosition.z);
+		GameManager.GameStatsObj.AddDistanceThisRun(transform.position.z - lastPosition.z);
     }
 
 	/// <summary>
@@ -404,7 +404,7 @@ public class Truck : GameManaged
         float maxSpeed = leadSpeed;
 		// With leadSpeed 40, startingBaseSpeed 20 and currSpeed 10, 0.5 squared gives 0.25 of the
 		// way from min to max; Lerp clamps at 1.
-		float adjustedSpeed = this.currSpeed / (maxSpeed - this.GameManager.IntensityManagerObj.startingBaseSpeed);
+		float adjustedSpeed = this.currSpeed / (maxSpeed - GameManager.IntensityManagerObj.startingBaseSpeed);
 		adjustedSpeed *= adjustedSpeed;
 		
 		this.fullStrafingSpeed = Mathf.Lerp( this.minFullStrafingSpeed, this.maxFullStrafingSpeed, adjustedSpeed);
@@ -600,14 +600,14 @@ public class Truck : GameManaged
         Reset(turnAround);
 
         //Also reset the truck body
-        this.GameManager.ManagedObjects["TruckBody"].Initialize();
+        GameManager.ManagedObjects["TruckBody"].Initialize();
         theTrailerTarget.ResetFromSpawnPoint();
-		this.GameManager.GameStatsObj.AddDistanceThisRun(transform.position.z - lastPosition.z);
+		GameManager.GameStatsObj.AddDistanceThisRun(transform.position.z - lastPosition.z);
     }
     
     public void RESET()
     {
         Initialize();
-        this.GameManager.ManagedObjects["TruckBody"].Initialize();
+        GameManager.ManagedObjects["TruckBody"].Initialize();
     }
 }

@@ -347,11 +347,11 @@ namespace FenveRix
             // AutoLogin is turned off so that, once connected, the client raises OnLoginRequired
             // instead of logging in, and that callback starts registration with requestedUsername.
             client.AutoLogin = false;
-            client.Connect();
-            // Connect returns before the stream is up, so these fields are stored afterwards and
-            // are still set by the time OnLoginRequired and OnRegisterInfo read them.
+            // These fields are stored before Connect, as OnLoginRequired and OnRegisterInfo read
+            // them on the client's own thread once the stream is up.
             requestedUsername = username;
             this.password = password;
+            client.Connect();
         }
 
         /// <summary>
@@ -499,7 +499,7 @@ namespace FenveRix
 
             // The invitation-sent flag is set before the branch, so it is set even when a pending
             // invite is being denied.
-            cu.SetSubscription(SubHelpers.InvitationSent(cu.GetSubscription()));
+            cu.Subscribe();
 
             //answer a pending invite, otherwise request a new subscription
             if (invites.ContainsKey(cu))
@@ -665,7 +665,7 @@ namespace FenveRix
                 // exact request. A repeated request from the same user replaces the earlier entry.
                 invites[tempUser] = pres;
 
-                tempUser.SetSubscription(SubHelpers.InvitationReceived(tempUser.GetSubscription()));
+                tempUser.InviteReceived();
                 InviteReceivedHandler(tempUser, "");
             }
         }
@@ -982,7 +982,7 @@ namespace FenveRix
                 {
                     BrinonoLog("PresenceType.subscribed -- " + temp.GetName());
 
-                    cu.SetSubscription(SubHelpers.Subscribed(cu.GetSubscription()));
+                    cu.SubscriptionToConfirmed(true);
                 }
 
                 // Availability comes from the presence manager's aggregated view of the full jid
@@ -1042,7 +1042,7 @@ namespace FenveRix
             // subscription was applied above.
             if (ri.Ask == jabber.protocol.iq.Ask.subscribe)
             {
-                cu.SetSubscription(SubHelpers.InvitationSent(cu.GetSubscription()));
+                cu.Subscribe();
             }
 
             // The logged-in user's own roster item is not reported to the host as a buddy.
