@@ -14,7 +14,6 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
     }
 
@@ -37,7 +36,6 @@ namespace UnityEngine
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
         public bool useGravity { get; set; } = true;
-        public bool isKinematic { get; set; }
         public RigidbodyConstraints constraints { get; set; }
 
         public void Sleep() { sleeping = true; }
@@ -98,10 +96,10 @@ namespace UnityEngine
 
         internal static void Step(float dt)
         {
-            // (a) gravity and velocity move the awake, non-kinematic bodies
+            // (a) gravity and velocity move the awake bodies
             foreach (Rigidbody rb in Player.rigidbodies.ToArray())
             {
-                if (!Live(rb) || rb.isKinematic || rb.sleeping)
+                if (!Live(rb) || rb.sleeping)
                     continue;
                 Vector3 v = rb.velocity;
                 if (rb.useGravity)
@@ -126,7 +124,7 @@ namespace UnityEngine
             {
                 Transform t = cols[i].transform;
                 Vector3 scale = t.lossyScale;
-                Vector3 centre = t.position + Vector3.Scale(cols[i].center, scale);
+                Vector3 centre = t.position;
                 Vector3 s = Vector3.Scale(cols[i].size, scale);
                 Vector3 half = new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z)) * 0.5f;
                 min[i] = centre - half;
@@ -167,7 +165,7 @@ namespace UnityEngine
 
                     // (c) a body sinking into a solid collider from above is put back on top of it
                     Rigidbody rb = body[i];
-                    if (!c.trigger && !rb.isKinematic && !rb.Frozen(RigidbodyConstraints.FreezePositionY)
+                    if (!c.trigger && !rb.Frozen(RigidbodyConstraints.FreezePositionY)
                         && (min[i].y + max[i].y) / 2 >= max[j].y)
                     {
                         float dy = max[j].y - min[i].y, old;

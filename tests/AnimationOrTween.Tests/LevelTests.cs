@@ -134,6 +134,21 @@ public class LevelTests : IClassFixture<Level>
     }
 
     [Fact]
+    public void ARestartTakesTheTilesBackPlain()
+    {
+        level.Run("release D", "click GUIManager Restart", "wait 5");
+        TerrainTile tile = GameManager.TerrainManagerObj.CurrTile;
+        Transform end = tile.nextTerrainTile;
+        Vector3 built = end.localPosition;
+        end.localPosition = built + Vector3.one;
+        tile.RewardType = PowerUp.Type.PLOW;
+        level.Run("click GUIManager Restart");
+        Assert.False(tile.gameObject.active);
+        Assert.Equal(PowerUp.Type.NONE, tile.RewardType);
+        Assert.Equal(built.z, end.localPosition.z);
+    }
+
+    [Fact]
     public void PowerUpRanksLengthenTheDurationAndStopAtFive()
     {
         PowerUp guts = GameManager.PowerUpManagerObj.PowerUps[PowerUp.Type.GUTS];
