@@ -254,7 +254,7 @@ namespace jabber.client
             if (result)
                 OnRosterEnd?.Invoke(this);
             else
-                stream.Write("<iq type='result' id='" + System.Security.SecurityElement.Escape(iq.GetAttribute("id")) + "'/>");
+                stream.Write("<iq type='result' id='" + StanzaStream.Escape(iq.GetAttribute("id")) + "'/>");
         }
 
         private void GotPresence(object sender, Presence pres)
@@ -281,12 +281,12 @@ namespace jabber.client
 
         public void ReplyAllow(Presence pres)
         {
-            stream.Write("<presence to='" + System.Security.SecurityElement.Escape(pres.From.Bare) + "' type='subscribed'/>");
+            stream.Write("<presence to='" + StanzaStream.Escape(pres.From.Bare) + "' type='subscribed'/>");
         }
 
         public void ReplyDeny(Presence pres)
         {
-            stream.Write("<presence to='" + System.Security.SecurityElement.Escape(pres.From.Bare) + "' type='unsubscribed'/>");
+            stream.Write("<presence to='" + StanzaStream.Escape(pres.From.Bare) + "' type='unsubscribed'/>");
         }
     }
 
@@ -314,7 +314,7 @@ namespace jabber.client
             if (pres.Type == PresenceType.available)
                 available.Add(pres.From.ToString());
             else if (pres.Type == PresenceType.unavailable)
-                available.RemoveWhere(j => pres.From.Resource == null ? new JID(j).Bare == pres.From.Bare : j == pres.From.ToString());
+                available.RemoveWhere(j => Matches(j, pres.From));
         }
 
         /// <summary>
@@ -324,10 +324,16 @@ namespace jabber.client
         {
             foreach (string j in available)
             {
-                if (jid.Resource == null ? new JID(j).Bare == jid.Bare : j == jid.ToString())
+                if (Matches(j, jid))
                     return true;
             }
             return false;
+        }
+
+        // A bare jid stands for all its resources; a full jid for itself only.
+        private static bool Matches(string seen, JID jid)
+        {
+            return jid.Resource == null ? new JID(seen).Bare == jid.Bare : seen == jid.ToString();
         }
     }
 }

@@ -182,7 +182,7 @@ namespace jabber.connection
             client.Close();
         }
 
-        protected static string Escape(string text)
+        protected internal static string Escape(string text)
         {
             return System.Security.SecurityElement.Escape(text);
         }
