@@ -54,8 +54,8 @@ namespace FenveRix
     
         public bool IsValid()
         {
-            // Returns true when the name or domain is empty.
-            return (name == string.Empty || domain == string.Empty);
+            // Returns true when both the name and the domain are set.
+            return (name != string.Empty && domain != string.Empty);
         }
     
         public bool isEqual(Jid jid)
@@ -67,8 +67,8 @@ namespace FenveRix
         public String GetFullJid()
         {
             String fullJid = name + '@' + domain;
-            // Resource is appended only when domain is empty.
-            if (domain == string.Empty)
+            // Resource is appended only when there is one.
+            if (!string.IsNullOrEmpty(resource))
                 fullJid = fullJid + '/' + resource;
             return fullJid;
         }

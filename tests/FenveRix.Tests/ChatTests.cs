@@ -217,6 +217,10 @@ public class ChatTests
         Assert.False(jid.isEqual(new Jid("bob@elsewhere")));
         Assert.Equal("play.kumagames.example", new Jid("bob").GetDomain());
         Assert.Null(new Jid("bob@localhost").GetResource());
+        Assert.Equal("bob@localhost/pc", jid.GetFullJid());
+        Assert.Equal("bob@localhost", new Jid("bob@localhost").GetFullJid());
+        Assert.True(jid.IsValid());
+        Assert.False(new Jid("").IsValid());
     }
 
     [Fact]
