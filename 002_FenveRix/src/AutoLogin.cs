@@ -98,20 +98,18 @@ namespace FenveRix
                 string sText;
 
                 // Stored as space-separated fields: auto, yes or no, user, password, serial, uid.
-                // A user name or password holding a space shifts every later field and breaks
-                // GetLogin.
+                // User name and password are escaped, so a space in either stays in its field.
                 sText = "auto " +
                      (autoLogin ? "yes " : "no ") +
-                    user + ' ' + pass + ' ' + GetVolumeSerial("C") + ' ' +
+                    Uri.EscapeDataString(user) + ' ' + Uri.EscapeDataString(pass) + ' ' + GetVolumeSerial("C") + ' ' +
                     fbuid;
 
                 string content = EncDec.Encrypt(sText, this.key);
 
-                StreamWriter writer = new StreamWriter(this.filePath);
-
-                writer.Write(content);
-
-                writer.Close();
+                using (StreamWriter writer = new StreamWriter(this.filePath))
+                {
+                    writer.Write(content);
+                }
                 return true;
             }
             catch
@@ -161,8 +159,8 @@ namespace FenveRix
                 AutoLoginInfo ret = new AutoLoginInfo();
 
                 ret.loginAutomatically = param[1] == "yes";
-                ret.userName = param[2];
-                ret.password = param[3];
+                ret.userName = Uri.UnescapeDataString(param[2]);
+                ret.password = Uri.UnescapeDataString(param[3]);
                 // Files without a sixth field load with a uid of 0.
                 ret.fbuid = (param.Length > 5)? Convert.ToInt64(param[5]) : 0;
                 return ret;
@@ -195,14 +193,16 @@ namespace FenveRix
                 string[] param = line.Split(' ');
 
 
-                // Even after deleting a mismatched file, the next line writes it again with the
-                // current serial.
+                // A file from another volume is deleted and not written again.
                 if (GetVolumeSerial("C") != param[4])
+                {
                     File.Delete(this.filePath);
+                    return;
+                }
 
                  // Rewrites the same user and password with automatic login off, keeping the
                  // stored uid.
-                 this.SaveLogin(param[2],param[3],false,(param.Length>5)?Convert.ToInt64(param[5]):0);
+                 this.SaveLogin(Uri.UnescapeDataString(param[2]),Uri.UnescapeDataString(param[3]),false,(param.Length>5)?Convert.ToInt64(param[5]):0);
 
             }
             catch 

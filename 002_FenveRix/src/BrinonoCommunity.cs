@@ -517,6 +517,8 @@ namespace FenveRix
                 {
                     rosterMgr.ReplyDeny((Presence)invites[cu]);
                 }
+                // The request is answered, so it is not replied to again.
+                invites.Remove(cu);
             }
             else
             {
@@ -843,9 +845,7 @@ namespace FenveRix
 
             JabberClient jc = (JabberClient)sender;
 
-            // A connect alone is not reported as connected; the host is only told when the stream
-            // is already authenticated at connect time.
-            if ((ConnectionUpdateHandler != null) && (jc.IsAuthenticated))
+            if (ConnectionUpdateHandler != null)
             {
                 ConnectionUpdateHandler(true);
             }

@@ -124,8 +124,9 @@ namespace FenveRix
         // Following methods are made according to RFC 3921 Roster management section
         public void Subscribe()
         {
-            // Sends our outgoing request: From becomes FromPendingOut and None becomes
-            // NonePendingOut; states already pending out or subscribed are left unchanged.
+            // Sends our outgoing request: From becomes FromPendingOut, None becomes NonePendingOut
+            // and NonePendingIn becomes NonePendingInOut; states already pending out or subscribed
+            // are left unchanged.
             switch (GetSubscription())
             {
                 case Subscription.From:
@@ -135,9 +136,8 @@ namespace FenveRix
                     SetSubscription(Subscription.NonePendingOut);
                     break;
                 case Subscription.NonePendingIn:
-                    // An incoming request is still open here, yet the result is FromPendingOut,
-                    // the same as if it had been approved.
-                    SetSubscription(Subscription.FromPendingOut);
+                    // The incoming request stays open beside our own.
+                    SetSubscription(Subscription.NonePendingInOut);
                     break;
             }
         }
@@ -172,7 +172,7 @@ namespace FenveRix
                     SetSubscription(accepted ? Subscription.Both : Subscription.To);
                     break;
                 case Subscription.NonePendingIn:
-                    SetSubscription(accepted ? Subscription.To : Subscription.None);
+                    SetSubscription(accepted ? Subscription.From : Subscription.None);
                     break;
                 case Subscription.NonePendingInOut:
                     SetSubscription(accepted ? Subscription.FromPendingOut : Subscription.NonePendingOut);
@@ -183,12 +183,15 @@ namespace FenveRix
         // subsctiption request received
         public void InviteReceived()
         {
-            // Only None and NonePendingOut record the request; contacts already related keep their
+            // Only None, NonePendingOut and To record the request; other contacts keep their
             // state.
             switch (GetSubscription())
             {
                 case Subscription.None:
                     SetSubscription(Subscription.NonePendingIn);
+                    break;
+                case Subscription.To:
+                    SetSubscription(Subscription.ToPendingIn);
                     break;
                 case Subscription.NonePendingOut:
                     SetSubscription(Subscription.NonePendingInOut);

@@ -143,6 +143,17 @@ public class ChatTests
         a.Wait("AddToRoster " + bob + " Remove");
         b.Wait("RemoveFromRoster " + alice);
         Assert.Equal(Subscription.None, b.B.GetUser(alice + "@localhost").GetSubscription());
+
+        // an open incoming request survives our own, is approved as From, and can come on top of To
+        ChatUser c = new ChatUser(At("c6c"), Subscription.NonePendingIn);
+        c.Subscribe();
+        Assert.Equal(Subscription.NonePendingInOut, c.GetSubscription());
+        c = new ChatUser(At("c6c"), Subscription.NonePendingIn);
+        c.SubscriptionFromConfirmed(true);
+        Assert.Equal(Subscription.From, c.GetSubscription());
+        c = new ChatUser(At("c6c"), Subscription.To);
+        c.InviteReceived();
+        Assert.Equal(Subscription.ToPendingIn, c.GetSubscription());
     }
 
     [Fact]
@@ -160,6 +171,7 @@ public class ChatTests
         Assert.True(SpinWait.SpinUntil(() => bob.GetSubscription() == Subscription.None, 2000));
 
         Chat shut = LogOn(alice, "pw");
+        shut.Wait("Connection True");
         shut.Wait("LoginResult Success");
         shut.B.ShutdownBrinonoChat();
         shut.Wait("Connection False");
@@ -205,6 +217,11 @@ public class ChatTests
         saved.DeleteAutoLoginData();
         Assert.False(File.Exists(saved.GetFilePath()));
         Assert.Null(saved.GetLogin());
+
+        // a space in the name or password stays in its field
+        Assert.True(saved.SaveLogin("al ice", "my pw", true));
+        info = saved.GetLogin();
+        Assert.Equal("al ice|my pw", info.userName + "|" + info.password);
     }
 
     [Fact]
@@ -236,6 +253,10 @@ public class ChatTests
 
         File.WriteAllText(file, EncDec.Encrypt("auto yes alice pw 1x 0", "key one"));
         Assert.Null(saved.GetLogin());
+        Assert.False(File.Exists(file));
+
+        File.WriteAllText(file, EncDec.Encrypt("auto yes alice pw 1x 0", "key one"));
+        saved.RemoveAutoLogin();
         Assert.False(File.Exists(file));
     }
 
