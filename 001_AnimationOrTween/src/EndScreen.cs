@@ -249,10 +249,10 @@ public class EndScreen : MonoBehaviour
 			int minDist = int.MaxValue;
 			int closestScore = 0;
 			// Picks the score nearest the old best that does not belong to the local user; ties
-			// keep the first found.
+			// keep the first found, and a score whose user is not in the list is skipped.
 			foreach(UnityEngine.SocialPlatforms.IScore score in StatsManager.Instance.DistanceLeaderboard().scores)
 			{
-				if(Mathf.Abs(totalDistHS - (int) score.value) < minDist
+				if(Mathf.Abs(totalDistHS - (int) score.value) < minDist && FindUser(score.userID) != null
 					&& FindUser(score.userID).userName != Social.localUser.userName)
 				{
 					minDist = Mathf.Abs(totalDistHS - (int) score.value);

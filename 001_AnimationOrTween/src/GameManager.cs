@@ -39,6 +39,8 @@ public class GameManager : MonoBehaviour
     private GameState currFrameState;
 
     public GameState currState;
+    // The tutorial part or GAME that Resume and UseToolKit go back to.
+    private GameState playState;
     private bool completedTutorial;
 
     private CauseOfDeath causeOfDeathPendingToolKit;
@@ -515,23 +517,25 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Changes the state to Game Pause, 
+    /// Changes the state to Game Pause, keeping the tutorial part or game for Resume,
     /// lowers the background music,
     /// and dismisses the single use selector.
     /// </summary>
     public static void Pause()
     {
+        if ( Instance.currState >= GameState.TUTORIAL_PART_1 && Instance.currState <= GameState.GAME )
+            Instance.playState = Instance.currState;
         Instance.currState = GameState.GAME_PAUSE;
         SoundManager.BGMVolumeDown();
         GameManager.SingleUseSelectorObj.Dismiss();
     }
 
     /// <summary>
-    /// Changes the state to Game, and raises the background music back up.
+    /// Goes back to the tutorial part or game that was paused, and raises the background music back up.
     /// </summary>
     public static void Resume()
     {
-        Instance.currState = GameState.GAME;
+        Instance.currState = Instance.playState;
         SoundManager.BGMVolumeUp();
     }
 
@@ -549,16 +553,17 @@ public class GameManager : MonoBehaviour
         // The cause is only held here. It is copied to diedFrom when Die confirms the death, so
         // using the tool kit leaves DiedFrom untouched.
         Instance.causeOfDeathPendingToolKit = causeOfDeath;
+        Instance.playState = Instance.currState;
         Instance.currState = GameState.DEATH_PENDING_TOOL_KIT;
         GameManager.SingleUseSelectorObj.PopUpToolKit();
     }
 
     /// <summary>
-    /// Puts the truck back at its spawn point and resumes the game.
+    /// Puts the truck back at its spawn point and resumes the tutorial part or game it died in.
     /// </summary>
     public static void UseToolKit()
     {
-        Instance.currState = GameState.GAME;
+        Instance.currState = Instance.playState;
         GameManager.TruckObj.ResetFromSpawnPoint();
     }
 
@@ -607,7 +612,8 @@ public class GameManager : MonoBehaviour
             int newDistance = (int) GameManager.GameStatsObj.GUIDistance;
             int newCoins = GameManager.GameStatsObj.MoneyThisRun;
 
-            if ( !IsInTutorial )
+            // A run that died in the tutorial is not submitted.
+            if ( Instance.playState == GameState.GAME )
                 StatsManager.Instance.Submit( newDistance, newCoins );
 
             // play the crash sound

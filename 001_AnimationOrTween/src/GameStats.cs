@@ -324,9 +324,9 @@ public class GameStats : GameManaged
         if ( distanceSinceNotification >= notifyDistance )
         {
             // This rounds down to a multiple of notifyDistance. Example: with notifyDistance 100
-            // and distance 257.3, it shows 200. The value is in world units, not GUI units, and
+            // and distance 257.3, it shows 200 times WorldToGUIDistance, in GUI units like the HUD.
             // notifyDistance must not be 0 or the division throws.
-            int newNotificationDistance = (int)distanceThisRun / notifyDistance * notifyDistance;
+            int newNotificationDistance = (int)( (int)distanceThisRun / notifyDistance * notifyDistance * WorldToGUIDistance );
 
             distanceNotifierLabel.text = newNotificationDistance.ToString() + distanceUnit;
 

@@ -89,7 +89,7 @@ public static class GoogleAnalyticsHelper
         // The same epoch second fills all three timestamp slots of the __utma value.
         string StandardCookiePartB = rand + "." + randomNumber + "." + epochTime + "." + epochTime + "." + epochTime + ".2" + WWW.EscapeURL(";") + WWW.EscapeURL("+");
         string StandardCookiePartZ = "utmcsr" + equals + "(direct)" + spliter + "utmccn" + equals + "(direct)" + spliter + "utmcmd" + equals + "(none)" + WWW.EscapeURL(";");
-        string AdvancedZUTMZ = rand +"."+ epochTime + "2.2.2." + StandardCookiePartZ;
+        string AdvancedZUTMZ = rand +"."+ epochTime + ".2.2.2." + StandardCookiePartZ;
         // An empty page name falls back to the loaded scene's name.
         if (page.Length == 0) page = Application.loadedLevelName;
 

@@ -75,12 +75,13 @@ public class LeaderBoardManager : MonoBehaviour {
 			
 			int distCount = 0;
 			// Fills rows in leaderboard order and stops when rows run out; names over 20
-			// characters are cut to 20 plus "...".
+			// characters are cut to 20 plus "...", and a user missing from the list shows no name.
 			foreach(IScore score in StatsManager.Instance.DistanceLeaderboard().scores)
 			{
 				if(distCount < distMax)
 				{
-					string myName = FindUser(score.userID).userName;
+					IUserProfile user = FindUser(score.userID);
+					string myName = (user != null) ? user.userName : string.Empty;
 					if(myName.Length > 20)
 					{
 						myName = myName.Substring(0, 20) + "...";
@@ -101,7 +102,8 @@ public class LeaderBoardManager : MonoBehaviour {
 			{
 				if(coinCount < coinMax)
 				{
-					string myName = FindUser(score.userID).userName;
+					IUserProfile user = FindUser(score.userID);
+					string myName = (user != null) ? user.userName : string.Empty;
 					if(myName.Length > 20)
 					{
 						myName = myName.Substring(0, 20) + "...";

@@ -201,12 +201,16 @@ public class PowerUpManager : GameManaged {
 	}
 	
 	public void PickUpPowerUp(PowerUp.Type type){
-		// A different type replaces the running one and restarts the meter at the new type's
+		// A different type ends the running one and restarts the meter at the new type's
 		// duration.
 		if(currentPowerUp == type && meter.Ticking){ // If we pick up the same powerup that's currently in use, ignore it.
 			return;
 		}
 		
+		if(currentPowerUp != PowerUp.Type.NONE){
+			GameManager.HUDManagerObj.EndPowerUp(currentPowerUp);
+			powerUps[currentPowerUp].Deactivate();
+		}
 		currentPowerUp = type;
 		ActivatePowerUp();
 		SoundManager.PlaySFX2(GameManager.TruckObj.AUDIO_Collect_Powerup, false);

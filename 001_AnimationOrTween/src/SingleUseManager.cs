@@ -141,8 +141,10 @@ public class SingleUseManager : MonoBehaviour {
 		SingleUseItems[type].Activate();
 		GameManager.HUDManagerObj.NotifySingleUseActivate(type);
 		
-		Instance.singleUsePickedUp = SingleUse.Type.NONE; // Rest the variable so we're pointing to reality.
-		// The saved value is cleared so the same pick-up is not applied again next run.
+		// A carried tool kit was let go at StartGame, so an item picked up since is kept.
+		if(type != SingleUse.Type.TOOL_KIT)
+			Instance.singleUsePickedUp = SingleUse.Type.NONE; // Rest the variable so we're pointing to reality.
+		// The saved value follows, so the same pick-up is not applied again next run.
 		StatsManager.Instance.SaveInt("SingleUsePickedUp", (int)SingleUsePickedUp); // Now when we save, we've use up the single use used last round.
 	}
 }

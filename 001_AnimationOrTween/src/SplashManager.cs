@@ -27,7 +27,8 @@ public class SplashManager : MonoBehaviour
         {
             foreach (var item in splashScreens)
             {
-                DestroyObject(item.gameObject);
+                if (item != null)
+                    DestroyObject(item.gameObject);
             }
             DestroyObject(gameObject);
             return;

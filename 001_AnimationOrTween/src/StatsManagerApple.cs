@@ -103,10 +103,12 @@ public class StatsManagerApple : MonoBehaviour, StatsInterface
 		distCB = false;//we set these to false
 		if (Social.localUser.authenticated) //if we are logged in then we will try to submit
 		{
-			SubmitDistance(distance);
-			SubmitCoins(coins);			
-			// StartCoroutine runs each submit up to its first yield, so isBlocking is already set
-			// here and this loop waits for the platform's callbacks.
+			// The saved bests are sent, so one that failed to report earlier is not lost to a
+			// lower run.
+			SubmitDistance(PlayerPrefs.GetInt("submitDistance"));
+			// The coin submit is waited for until it has reported, after the distance callback
+			// freed it; this loop then waits for the coin callback.
+			yield return StartCoroutine(SubmitCoinsAtomic(PlayerPrefs.GetInt("submitCoins")));
 			while (isBlocking)
 				yield return null;		
 		}		
@@ -284,7 +286,7 @@ public class StatsManagerApple : MonoBehaviour, StatsInterface
 		// waiting for its callback.
 		userList.Clear ();
 
-		foreach(IScore score in StatsManager.Instance.DistanceLeaderboard().scores)
+		foreach(IScore score in distanceLeaderboard.scores)
 		{
 			isMiniBlocking = true;
 			Social.LoadUsers (new string[]{score.userID}, LoadCallBackUsers);

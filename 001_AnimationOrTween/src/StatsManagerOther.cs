@@ -236,19 +236,26 @@ public UnityEngine.SocialPlatforms.IUserProfile[] UserList(){
 		yield return distWWW;
 		if(distWWW.error == null)
 		{		
-			// fix for dictionary problems in AOT
-			JsonReader reader = new JsonReader( distWWW.text );
-			Dictionary<string,object> tDict = (Dictionary<string,object>)reader.Deserialize();
-			if (tDict.ContainsKey ("success") && (bool)tDict ["success"] == true &&
-				tDict.ContainsKey ("result")) {
-				List<Dictionary<string,object>> listOfDict = new List<Dictionary<string,object>>(((Dictionary<string,object>[])tDict["result"]));
-				distanceLeaderboard = new FruitHatingLeaderboard();
-				int rank = 1;
-				foreach(Dictionary<string,object> entry in listOfDict){
-					FruitHatingLeaderboard.FruitHatingScore temp = new FruitHatingLeaderboard.FruitHatingScore("distance", (int)entry["distance"], ((int)entry["id"])+string.Empty, rank);
-					rank++;
-					distanceLeaderboard.AddUser(temp);
+			// A reply that is not the expected JSON is taken as a failed request.
+			try
+			{
+				// fix for dictionary problems in AOT
+				JsonReader reader = new JsonReader( distWWW.text );
+				Dictionary<string,object> tDict = (Dictionary<string,object>)reader.Deserialize();
+				if (tDict.ContainsKey ("success") && (bool)tDict ["success"] == true &&
+					tDict.ContainsKey ("result")) {
+					List<Dictionary<string,object>> listOfDict = new List<Dictionary<string,object>>(((Dictionary<string,object>[])tDict["result"]));
+					distanceLeaderboard = new FruitHatingLeaderboard();
+					int rank = 1;
+					foreach(Dictionary<string,object> entry in listOfDict){
+						FruitHatingLeaderboard.FruitHatingScore temp = new FruitHatingLeaderboard.FruitHatingScore("distance", (int)entry["distance"], ((int)entry["id"])+string.Empty, rank);
+						rank++;
+						distanceLeaderboard.AddUser(temp);
+					}
 				}
+			}
+			catch(Exception)
+			{
 			}
 		}
 		isBlocking = false;
@@ -265,19 +272,25 @@ public UnityEngine.SocialPlatforms.IUserProfile[] UserList(){
 		yield return distWWW;
 		if(distWWW.error == null)
 		{		
-			// fix for dictionary problems in AOT
-			JsonReader reader = new JsonReader( distWWW.text );
-			Dictionary<string,object> tDict = (Dictionary<string,object>)reader.Deserialize();
-			if (tDict.ContainsKey ("success") && (bool)tDict ["success"] == true &&
-				tDict.ContainsKey ("result")) {
-				List<Dictionary<string,object>> listOfDict = new List<Dictionary<string,object>>(((Dictionary<string,object>[])tDict["result"]));
-				coinsLeaderboard = new FruitHatingLeaderboard();
-				int rank = 1;
-				foreach(Dictionary<string,object> entry in listOfDict){
-					FruitHatingLeaderboard.FruitHatingScore temp = new FruitHatingLeaderboard.FruitHatingScore("coins", (int)entry["coins"], ((int)entry["id"])+string.Empty, rank);
-					rank++;
-					coinsLeaderboard.AddUser(temp);
+			try
+			{
+				// fix for dictionary problems in AOT
+				JsonReader reader = new JsonReader( distWWW.text );
+				Dictionary<string,object> tDict = (Dictionary<string,object>)reader.Deserialize();
+				if (tDict.ContainsKey ("success") && (bool)tDict ["success"] == true &&
+					tDict.ContainsKey ("result")) {
+					List<Dictionary<string,object>> listOfDict = new List<Dictionary<string,object>>(((Dictionary<string,object>[])tDict["result"]));
+					coinsLeaderboard = new FruitHatingLeaderboard();
+					int rank = 1;
+					foreach(Dictionary<string,object> entry in listOfDict){
+						FruitHatingLeaderboard.FruitHatingScore temp = new FruitHatingLeaderboard.FruitHatingScore("coins", (int)entry["coins"], ((int)entry["id"])+string.Empty, rank);
+						rank++;
+						coinsLeaderboard.AddUser(temp);
+					}
 				}
+			}
+			catch(Exception)
+			{
 			}
 		}
 		isBlocking = false;
@@ -299,16 +312,22 @@ public UnityEngine.SocialPlatforms.IUserProfile[] UserList(){
 		
 		if(distWWW.error == null)
 		{		
-			// fix for dictionary problems in AOT
-			JsonReader reader = new JsonReader( distWWW.text );
-			Dictionary<string,object> tDict = (Dictionary<string,object>)reader.Deserialize();
-			if (tDict.ContainsKey ("success") && (bool)tDict ["success"] == true &&
-				tDict.ContainsKey ("result")) {
-				List<Dictionary<string,object>> listOfDict = new List<Dictionary<string,object>>(((Dictionary<string,object>[])tDict["result"]));
-				foreach(Dictionary<string,object> entry in listOfDict){
-					FruitHatingUser temp = new FruitHatingUser((string)entry["name"], ((int)entry["id"])+string.Empty);
-					userList.Add(temp);
+			try
+			{
+				// fix for dictionary problems in AOT
+				JsonReader reader = new JsonReader( distWWW.text );
+				Dictionary<string,object> tDict = (Dictionary<string,object>)reader.Deserialize();
+				if (tDict.ContainsKey ("success") && (bool)tDict ["success"] == true &&
+					tDict.ContainsKey ("result")) {
+					List<Dictionary<string,object>> listOfDict = new List<Dictionary<string,object>>(((Dictionary<string,object>[])tDict["result"]));
+					foreach(Dictionary<string,object> entry in listOfDict){
+						FruitHatingUser temp = new FruitHatingUser((string)entry["name"], ((int)entry["id"])+string.Empty);
+						userList.Add(temp);
+					}
 				}
+			}
+			catch(Exception)
+			{
 			}
 		}
 		getDist = new WWWForm();
@@ -319,17 +338,25 @@ public UnityEngine.SocialPlatforms.IUserProfile[] UserList(){
 		
 		if(distWWW.error == null)
 		{		
-			// fix for dictionary problems in AOT
-			JsonReader reader = new JsonReader( distWWW.text );
-			Dictionary<string,object> tDict = (Dictionary<string,object>)reader.Deserialize();
-			if (tDict.ContainsKey ("success") && (bool)tDict ["success"] == true &&
-				tDict.ContainsKey ("result")) {
-				List<Dictionary<string,object>> listOfDict = new List<Dictionary<string,object>>(((Dictionary<string,object>[])tDict["result"]));
-				foreach(Dictionary<string,object> entry in listOfDict){
-					FruitHatingUser temp = new FruitHatingUser((string)entry["name"], ((int)entry["id"])+string.Empty);
-					userList.Add(temp);
+			try
+			{
+				// fix for dictionary problems in AOT
+				JsonReader reader = new JsonReader( distWWW.text );
+				Dictionary<string,object> tDict = (Dictionary<string,object>)reader.Deserialize();
+				if (tDict.ContainsKey ("success") && (bool)tDict ["success"] == true &&
+					tDict.ContainsKey ("result")) {
+					List<Dictionary<string,object>> listOfDict = new List<Dictionary<string,object>>(((Dictionary<string,object>[])tDict["result"]));
+					foreach(Dictionary<string,object> entry in listOfDict){
+						FruitHatingUser temp = new FruitHatingUser((string)entry["name"], ((int)entry["id"])+string.Empty);
+						// A user already listed from the distances is not added twice.
+						if(!userList.Exists(u => u.id == temp.id))
+							userList.Add(temp);
 					
+					}
 				}
+			}
+			catch(Exception)
+			{
 			}
 		}
 		isBlocking = false;

@@ -244,9 +244,10 @@ public class TerrainManager : GameManaged
 			tileQueue.Enqueue(newTileObj);
             TerrainTile newRewardTile = newTile;
 			lastSpawnedTile = newTile;
-            // Places the marker at last run's distance once, on the first spawned tile whose start
-            // is before that distance; zeroing prevDistance stops it from being moved again.
-            if (milestoneMarker != null && prevDistance > 0 && newTilePosition.z < prevDistance)
+            // Places the marker at last run's distance once, on the spawned tile that spans that
+            // distance; zeroing prevDistance stops it from being moved again.
+            if (milestoneMarker != null && prevDistance > 0 && newTilePosition.z < prevDistance
+                && newTile.nextTerrainTile.position.z >= prevDistance)
             {
                 var pos = newTilePosition;
                 pos.z = prevDistance;

@@ -141,6 +141,8 @@ public class Truck : GameManaged
         }
         DisableBoostEmissions();
         Reset(startingPosition);
+        // The trailer's pivot goes back behind the truck too, or it trails from where the last run ended.
+        theTrailerTarget.ResetPosition();
     }
 
     void EnableBoostEmissions()
@@ -364,6 +366,11 @@ public class Truck : GameManaged
         }
 
         if (CollidingOnLeft || CollidingOnRight) {
+            // A boost cut short by a wall stops its loop as one that runs out does.
+            if (currBoost > 0) {
+                SoundManager.PlaySFX(AUDIO_EngineIdle, true);
+                SoundManager.PlaySFX(AUDIO_EngineBoost[2], false); // engine stop audio
+            }
             currBoost = 0;
         }
         else {
@@ -595,8 +602,9 @@ public class Truck : GameManaged
                 }
             }
         }
-        // lastPosition survives Reset, so the call below reports the z change back to the spawn
+        // lastPosition is taken here, so the call below reports the z change back to the spawn
         // point, negative when it lies behind.
+        lastPosition = transform.position;
         Reset(turnAround);
 
         //Also reset the truck body

@@ -232,7 +232,7 @@ public class TruckBody : GameManaged
         }
         
         //Apply movement
-        transform.Rotate(0, yShift, xShift);
+        transform.Rotate(yShift, 0, xShift);
     }
 
     /// <summary>

@@ -146,6 +146,111 @@ public class LevelTests : IClassFixture<Level>
         Assert.False(tile.gameObject.active);
         Assert.Equal(PowerUp.Type.NONE, tile.RewardType);
         Assert.Equal(built.z, end.localPosition.z);
+        Assert.Equal(14, GameManager.TruckObj.transform.position.z - GameObject.Find("TrailerPivot").transform.position.z, 1);
+    }
+
+    [Fact]
+    public void TheTruckLevelsItsPitchBoostsStopAtAWallAndARespawnKeepsTheDistance()
+    {
+        level.Run("release D", "click GUIManager Restart", "wait 2");
+        Transform body = GameObject.Find("TruckBody").transform;
+        body.localRotation = Quaternion.Euler(10, 0, 0);
+        level.Run("wait 0.1");
+        Assert.InRange(body.localEulerAngles.x, 5, 9.9f);
+
+        level.Run("hold A", "hold D", "wait 0.5");
+        Assert.Equal("AUDIO_EngineBoost1", SoundManager.SourceSFX.clip.name);
+        GameManager.TruckObj.CollidingOnLeft = true;
+        level.Run("wait 0.1");
+        Assert.Equal("AUDIO_EngineIdle", SoundManager.SourceSFX.clip.name);
+        GameManager.TruckObj.CollidingOnLeft = false;
+        level.Run("release A", "release D", "wait 1");
+
+        Transform truck = GameManager.TruckObj.transform;
+        float offset = GameManager.GameStatsObj.WorldDistance - truck.position.z;
+        GameManager.TruckObj.ResetFromSpawnPoint();
+        Assert.Equal(offset, GameManager.GameStatsObj.WorldDistance - truck.position.z, 3);
+    }
+
+    [Fact]
+    public void TheMilestoneMarkerIsPlacedOnceTheRoadReachesLastRunsDistance()
+    {
+        PlayerPrefs.SetInt("realPrevRunDistance", 400);
+        level.Run("release D", "click GUIManager Restart", "hold D");
+        Transform marker = GameManager.TerrainManagerObj.milestoneMarker.transform;
+        Assert.True(level.Until(() => marker.position.z == 400, 30));
+        Assert.True(GameManager.TruckObj.transform.position.z > 200);
+        level.Run("release D");
+    }
+
+    [Fact]
+    public void ADeathInTheTutorialGoesBackToItsPartAndIsNotSubmitted()
+    {
+        level.Run("release D", "click GUIManager Restart", "wait 0.5");
+        GameManager.Instance.currState = GameManager.GameState.TUTORIAL_PART_2;
+        SingleUse toolKit = SingleUseManager.SingleUseItems[SingleUse.Type.TOOL_KIT];
+        toolKit.Count = 1;
+        GameManager.RequestToDie(GameManager.CauseOfDeath.COLLISION);
+        level.Run("wait 0.1", "click SelectSingleUse3 OnClick", "wait 0.1");
+        Assert.Equal(GameManager.GameState.TUTORIAL_PART_2, GameManager.CurrFrameState);
+
+        // Left unused, the tool kit offer runs out and the run ends unsubmitted.
+        level.Run("click GUIManager Restart", "wait 0.1");
+        GameManager.Instance.currState = GameManager.GameState.TUTORIAL_PART_2;
+        PlayerPrefs.SetInt("statsToSubmit", 0);
+        toolKit.Count = 1;
+        GameManager.RequestToDie(GameManager.CauseOfDeath.COLLISION);
+        Assert.True(level.Until(() => GameManager.CurrFrameState == GameManager.GameState.DIED, 10));
+        Assert.Equal(0, PlayerPrefs.GetInt("statsToSubmit"));
+        toolKit.Count = 0;
+    }
+
+    [Fact]
+    public void ACarriedToolKitUsedInARunKeepsTheItemPickedUpInIt()
+    {
+        PlayerPrefs.SetInt("SingleUsePickedUp", (int)SingleUse.Type.TOOL_KIT);
+        try
+        {
+            level.Run("release D", "click GUIManager Restart", "wait 0.5");
+            SingleUseManager.PickUpSingleUse(SingleUse.Type.MONEY);
+            GameManager.RequestToDie(GameManager.CauseOfDeath.COLLISION);
+            Assert.Equal(GameManager.GameState.GAME, GameManager.Instance.currState);
+            Assert.Equal(SingleUse.Type.MONEY, SingleUseManager.SingleUsePickedUp);
+            Assert.Equal((int)SingleUse.Type.MONEY, PlayerPrefs.GetInt("SingleUsePickedUp"));
+        }
+        finally
+        {
+            PlayerPrefs.SetInt("SingleUsePickedUp", 0);
+        }
+    }
+
+    [Fact]
+    public void APowerUpPickedUpOverAnotherEndsIt()
+    {
+        level.Run("release D", "click GUIManager Restart", "wait 0.5");
+        PowerUpManager powerUps = GameManager.PowerUpManagerObj;
+        powerUps.PickUpPowerUp(PowerUp.Type.GUTS);
+        powerUps.PickUpPowerUp(PowerUp.Type.PLOW);
+        Assert.False(powerUps.PowerUps[PowerUp.Type.GUTS].IsActive);
+        Assert.True(powerUps.PowerUps[PowerUp.Type.PLOW].IsActive);
+        level.Run("click GUIManager Restart");
+    }
+
+    [Fact]
+    public void AnAnimationPlaysOnlyAfterPlayAndItsDelay()
+    {
+        var animation = new GameObject("Animated").AddComponent<Animation>();
+        var manager = animation.gameObject.AddComponent<AnimationManager>();
+        manager.animationObj = animation;
+        FieldInfo playing = typeof(Animation).GetField("playing", BindingFlags.NonPublic | BindingFlags.Instance);
+        level.Run("wait 0.1");
+        Assert.Null(playing.GetValue(animation));
+        manager.Play(0.5f);
+        level.Run("wait 0.2");
+        Assert.Null(playing.GetValue(animation));
+        level.Run("wait 0.5");
+        Assert.NotNull(playing.GetValue(animation));
+        UnityEngine.Object.Destroy(animation.gameObject);
     }
 
     [Fact]

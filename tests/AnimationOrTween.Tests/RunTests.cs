@@ -21,6 +21,8 @@ public class RunTests
         {
             s.Do("click GUIManager StartGame", "hold A", "wait 0.1");
             Assert.Equal("TUTORIAL_PART_1", Session.Field(s.Show(), "state"));
+            s.Do("click GUIManager Pause", "click GUIManager Resume", "wait 0.1");
+            Assert.StartsWith("TUTORIAL_PART_", Session.Field(s.Show(), "state"));
             s.Until("^state TUTORIAL_PART_2 ", 30);
             s.Do("release A", "hold D");
             s.Until("^state TUTORIAL_PART_3 ", 30);
@@ -81,6 +83,7 @@ public class RunTests
             Assert.True(Session.Truck(shown)[2] > 1000);
             Assert.Equal("300m", Session.Label(fork, "MilestoneNotice"));
             Assert.Matches("^[1-9][0-9]*00m$", Session.Label(shown, "DistanceNotice"));
+            Assert.True(int.Parse(Session.Label(shown, "DistanceNotice").TrimEnd('m')) <= Session.Number(shown, "distance"));
         }
     }
 

@@ -1,9 +1,13 @@
-// The leaderboard and analytics jobs, with the host under http_proxy pointing at the stats stand-in (G13, G14).
+// The leaderboard and analytics jobs, with the host under http_proxy pointing at the stats stand-in (G13, G14), and at a
+// server whose user lists come back malformed.
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 public class StatsTests : IDisposable
@@ -103,6 +107,57 @@ public class StatsTests : IDisposable
             Assert.Equal("0", s.SavedPrefs()["statsToSubmit"]);
         }
         Assert.Contains("score carol distance=", Log("score carol"));
+    }
+
+    [Fact]
+    public void MalformedUserListsLeaveTheEndScreenAndTheBoardWorking()
+    {
+        // A server whose board holds one score while every user list comes back malformed: the
+        // users are read from every second getdist and from getcoins.
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int boards = 0;
+        _ = Task.Run(async () =>
+        {
+            while (true)
+            {
+                TcpClient client = await listener.AcceptTcpClientAsync();
+                _ = Task.Run(async () =>
+                {
+                    using (client)
+                    {
+                        var reader = new StreamReader(client.GetStream(), Encoding.Latin1);
+                        string line;
+                        int length = 0;
+                        while (!string.IsNullOrEmpty(line = await reader.ReadLineAsync()))
+                            if (line.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase))
+                                length = int.Parse(line.Substring(15).Trim());
+                        var body = new char[length];
+                        for (int read = 0; read < length; )
+                            read += await reader.ReadAsync(body, read, length - read);
+                        string answer = new string(body).Contains("action=getdist") && Interlocked.Increment(ref boards) % 2 == 1
+                            ? "{\"success\":true,\"result\":[{\"id\":7,\"name\":\"zed\",\"distance\":300,\"coins\":5}]}"
+                            : length > 0 ? "oops" : "";
+                        await client.GetStream().WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + answer.Length
+                            + "\r\nConnection: close\r\n\r\n" + answer));
+                    }
+                });
+            }
+        });
+        try
+        {
+            using (var s = new Session(Player("erin"), "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port))
+            {
+                s.Do("click GUIManager StartGame", "hold A");
+                Assert.Equal("Last Run", Session.Label(s.Until("^label EndTotal"), "EndRivalName"));
+                s.Do("click LeaderBoardManager OnDisplay");
+                Assert.Equal("300", Session.Label(s.Until("^label DistancePoints1", 5, 0.2f), "DistancePoints1"));
+            }
+        }
+        finally
+        {
+            listener.Stop();
+        }
     }
 
     [Fact]
