@@ -252,11 +252,12 @@ public class EndScreen : MonoBehaviour
 			// keep the first found, and a score whose user is not in the list is skipped.
 			foreach(UnityEngine.SocialPlatforms.IScore score in StatsManager.Instance.DistanceLeaderboard().scores)
 			{
-				if(Mathf.Abs(totalDistHS - (int) score.value) < minDist && FindUser(score.userID) != null
-					&& FindUser(score.userID).userName != Social.localUser.userName)
+				IUserProfile user = FindUser(score.userID);
+				if(Mathf.Abs(totalDistHS - (int) score.value) < minDist && user != null
+					&& user.userName != Social.localUser.userName)
 				{
 					minDist = Mathf.Abs(totalDistHS - (int) score.value);
-					closestFriend = FindUser(score.userID).userName;
+					closestFriend = user.userName;
 					closestScore = (int) score.value;
 				}
 			}
