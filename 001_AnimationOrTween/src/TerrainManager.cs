@@ -207,13 +207,13 @@ public class TerrainManager : GameManaged
 	            // for the first tile not in the queue, since a pooled tile object can only sit in
 	            // one place at a time.
 	            TerrainTile defaultNoRepeatTile = tiles[0];
-                int excess = 0;
+                int index = 0;
                 if (tiles.Length > 1)
                 {
-                    while (excess < tiles.Length && tileQueue.Contains(defaultNoRepeatTile.gameObject))
+                    while (index < tiles.Length && tileQueue.Contains(defaultNoRepeatTile.gameObject))
                     {
-                        defaultNoRepeatTile = tiles[excess];
-                        excess++;
+                        defaultNoRepeatTile = tiles[index];
+                        index++;
                     }
                 }
                 // Every tile in the set is in use; use the first blank tile of set 0, or else draw
@@ -242,7 +242,6 @@ public class TerrainManager : GameManaged
 
 			GameObject newTileObj = newTile.gameObject;
 			tileQueue.Enqueue(newTileObj);
-            TerrainTile newRewardTile = newTile;
 			lastSpawnedTile = newTile;
             // Places the marker at last run's distance once, on the spawned tile that spans that
             // distance; zeroing prevDistance stops it from being moved again.
@@ -261,22 +260,22 @@ public class TerrainManager : GameManaged
                 continue;
             
 			// spawn coins at coin trail transforms
-			Transform[] coinTrails = newRewardTile.coinTrailParents;
+			Transform[] coinTrails = newTile.coinTrailParents;
 			if (coinTrails.Length > 0) {
 				if (powerUpType == PowerUp.Type.GOLDRUSH) {
-                    SpawnAllCoinTrails(coinTrails, newRewardTile);
+                    SpawnAllCoinTrails(coinTrails, newTile);
 				} else {
 					int random = UnityEngine.Random.Range (0, coinTrails.Length);
                     Transform coinTrail = coinTrails [random];
-                    SpawnFromTrail(coinTrail, newRewardTile);
+                    SpawnFromTrail(coinTrail, newTile);
                     // Power-up pickups are only offered on the same trail index as the chosen coin
                     // trail, and never while LEAD is active or another power-up is running.
                     if (!SingleUseManager.SingleUseItems[SingleUse.Type.LEAD].IsActive && powerUpType == PowerUp.Type.NONE)
-                        SpawnPowerUp(newRewardTile, random);
+                        SpawnPowerUp(newTile, random);
 				}
 			}
             if (isRewardTile)
-                ConvertToRewardTile(newRewardTile, powerUpType, false);
+                ConvertToRewardTile(newTile, powerUpType, false);
         }
     }
 

@@ -237,14 +237,14 @@ public class Truck : GameManaged
         }
 
 		//If Lead is on
-		SingleUse l = SingleUseManager.SingleUseItems[SingleUse.Type.LEAD];
+		SingleUse lead = SingleUseManager.SingleUseItems[SingleUse.Type.LEAD];
 
-		if(l.IsActive)
+		if(lead.IsActive)
 		{
 			//If traversed it's distance, end it
 			if(GameManager.GameStatsObj.WorldDistance >= leadDistance)
 			{
-				l.Deactivate();
+				lead.Deactivate();
                 slowLerpStart = Time.time;
 			}
 		}
@@ -252,7 +252,7 @@ public class Truck : GameManaged
         float baseSpeed = GameManager.IntensityManagerObj.CurrBaseSpeed;
 	
 		//Calculate Speed
-		float goalSpeed = l.IsActive ? leadSpeed : baseSpeed;
+		float goalSpeed = lead.IsActive ? leadSpeed : baseSpeed;
 
         float speedElapsed = Time.time - speedLerpStart;
         float slowLerpElapsed = Time.time - slowLerpStart;
@@ -590,22 +590,22 @@ public class Truck : GameManaged
         }
  
         //Account for if we don't spawn on trigger
-        Vector3 turnAround = this.startingPosition;
+        Vector3 spawnPosition = this.startingPosition;
         if (currTile != null) {
-            turnAround = currTile.transform.position;
+            spawnPosition = currTile.transform.position;
             foreach (Transform spawnPoint in currTile.truckSpawnPoints)
             {
                 float spawnPointZ = spawnPoint.position.z;
                 float truckZ = transform.position.z;
-                if (spawnPointZ <= truckZ && spawnPointZ >= turnAround.z) {
-                    turnAround = spawnPoint.position;
+                if (spawnPointZ <= truckZ && spawnPointZ >= spawnPosition.z) {
+                    spawnPosition = spawnPoint.position;
                 }
             }
         }
         // lastPosition is taken here, so the call below reports the z change back to the spawn
         // point, negative when it lies behind.
         lastPosition = transform.position;
-        Reset(turnAround);
+        Reset(spawnPosition);
 
         //Also reset the truck body
         GameManager.ManagedObjects["TruckBody"].Initialize();

@@ -143,7 +143,7 @@ public class TruckBody : GameManaged
         // limit the roll snaps back to it in one step; maxLeftAngle 20 at 25 shifts by -5. Inside,
         // only single-input steering that way levels it, never beyond 0 or 360.
         float currZAngle = transform.localEulerAngles.z;
-        float xShift = 0;
+        float zShift = 0;
 
         //Z Axis
         if (currZAngle < 180)
@@ -159,17 +159,17 @@ public class TruckBody : GameManaged
                     bool turningLeft = Utils.GETLEFT || GameManager.HUDManagerObj.IsTurningLeft;
                     if (turningLeft)
                     {
-                        xShift = -balancingSpeed * Time.deltaTime;
+                        zShift = -balancingSpeed * Time.deltaTime;
                     }
                 }
                 
                 //Check to make sure we dont go past threshold
-                if (xShift + currZAngle < 0)
+                if (zShift + currZAngle < 0)
                 {
-                    xShift = -currZAngle;
+                    zShift = -currZAngle;
                 }
             }
-            else { xShift = maxLeftAngle - currZAngle; }
+            else { zShift = maxLeftAngle - currZAngle; }
         }
         else //180-360
         {
@@ -184,55 +184,55 @@ public class TruckBody : GameManaged
                     bool turningRight = Utils.GETRIGHT || GameManager.HUDManagerObj.IsTurningRight;
                     if (turningRight)
                     {
-                        xShift = balancingSpeed * Time.deltaTime;
+                        zShift = balancingSpeed * Time.deltaTime;
                     }
                 }
                 
                 //Check to make sure we dont go past threshold
-                if (xShift + currZAngle > 360)
+                if (zShift + currZAngle > 360)
                 {
-                    xShift = 360 - currZAngle;
+                    zShift = 360 - currZAngle;
                 }
             }
-            else { xShift = minRightAngle - currZAngle; }
+            else { zShift = minRightAngle - currZAngle; }
         }
 
 
         float currXAngle = transform.localEulerAngles.x;
-        float yShift = 0;
+        float xShift = 0;
 
         //X Axis
         if (currXAngle < 180)
         {
             if (currXAngle <= maxDownAngle)
             {
-                yShift = -autoBalanceSpeed * Time.deltaTime;
+                xShift = -autoBalanceSpeed * Time.deltaTime;
        
                 //Check to make sure we dont go past threshold
-                if (yShift + currXAngle < 0)
+                if (xShift + currXAngle < 0)
                 {
-                    yShift = -currXAngle;
+                    xShift = -currXAngle;
                 }
             }
-            else { yShift = maxDownAngle - currXAngle; }
+            else { xShift = maxDownAngle - currXAngle; }
         }
         else //180-360
         {
             if (currXAngle >= minUpAngle)
             {
-                yShift = autoBalanceSpeed * Time.deltaTime;
+                xShift = autoBalanceSpeed * Time.deltaTime;
                 
                 //Check to make sure we dont go past threshold
-                if (yShift + currXAngle > 360)
+                if (xShift + currXAngle > 360)
                 {
-                    yShift = 360 - currXAngle;
+                    xShift = 360 - currXAngle;
                 }
             }
-            else { yShift = minUpAngle - currXAngle; }
+            else { xShift = minUpAngle - currXAngle; }
         }
         
         //Apply movement
-        transform.Rotate(yShift, 0, xShift);
+        transform.Rotate(xShift, 0, zShift);
     }
 
     /// <summary>
