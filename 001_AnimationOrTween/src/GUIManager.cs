@@ -46,10 +46,10 @@ public class GUIManager : MonoBehaviour {
 	public static void UpdateDistance(UILabel label)
 	{
 		// Distance is truncated toward zero, not rounded.
-		string unlrounded = "" + (int)GameManager.GameStatsObj.GUIDistance;
+		string truncatedDistance = "" + (int)GameManager.GameStatsObj.GUIDistance;
 		string unitdist = GameManager.GameStatsObj.distanceUnit;
 			
-		label.text = unlrounded + unitdist;
+		label.text = truncatedDistance + unitdist;
 		
 	}
 	

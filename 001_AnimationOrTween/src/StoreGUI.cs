@@ -320,7 +320,7 @@ public class StoreGUI : GameManaged
         SingleUse item = SingleUseManager.SingleUseItems[type];
         if (!item.CanPurchase())
         {
-            GameManager.GUIManagerObj.Error("Geez!", "I'm cutting you off. Do you really need more than " + 99 + " of those?", false);
+            GameManager.GUIManagerObj.Error("Geez!", "I'm cutting you off. Do you really need more than " + SingleUse.MAX_COUNT + " of those?", false);
             return;
         }
 
@@ -347,11 +347,11 @@ public class StoreGUI : GameManaged
         }
     }
 
-    void LoadSingleUse(int index, int rank)
+    void LoadSingleUse(int index, int count)
     {
         SingleUse.Type type = SingleUseManager.SingleUseIndexToType[index];
 
-        SingleUseManager.SingleUseItems[type].Count = rank;
+        SingleUseManager.SingleUseItems[type].Count = count;
         UpdateSingleUseCount(type);
     }
 
@@ -438,9 +438,9 @@ public class StoreGUI : GameManaged
         {
             CoinPack pkg = new CoinPack();
             pkg.productID = sku.productId;
-            string[] c = Utils.WhiteSpace();
-            string[] temp = sku.description.Split(c, 2, System.StringSplitOptions.RemoveEmptyEntries);
-            pkg.gameCoins = int.Parse(temp[0].Replace(",", string.Empty));
+            string[] separators = Utils.WhiteSpace();
+            string[] words = sku.description.Split(separators, 2, System.StringSplitOptions.RemoveEmptyEntries);
+            pkg.gameCoins = int.Parse(words[0].Replace(",", string.Empty));
             pkg.priceString = sku.price;
             
             coinPackSortedList.Add(pkg);
