@@ -49,7 +49,7 @@ public static class GoogleAnalyticsHelper
             if (session.Equals(string.Empty))
             {
                 // Upper bound is exclusive, so the id lies in 0 to 2147483646.
-                session = Random.Range(0, 2147483647) + string.Empty;
+                session = Random.Range(0, int.MaxValue) + string.Empty;
             }
             return session;
         }
@@ -109,8 +109,8 @@ public static class GoogleAnalyticsHelper
 		requestParams.Add("utmhid", randomNumber + "");
         requestParams.Add("utmr", "-");
         
-        double secondsSinceUnityPlayerStarted = (System.DateTime.UtcNow - new System.DateTime(1970, 1, 1, 0, 0, 0)).TotalSeconds;
-		string time = secondsSinceUnityPlayerStarted + string.Empty;        
+        double secondsSinceEpoch = (System.DateTime.UtcNow - new System.DateTime(1970, 1, 1, 0, 0, 0)).TotalSeconds;
+		string time = secondsSinceEpoch + string.Empty;        
         // The session id is joined straight onto the page text with no separator, so the page
         // string is expected to begin with its own "&" (TrackingContainer passes
         // "&GameNumber=...").
@@ -142,7 +142,7 @@ public static class GoogleAnalyticsHelper
         }
         string url = "http://www.google-analytics.com/__utm.gif?" + string.Join("&", (string[])ary.ToArray(typeof(string)));
         // The request starts on construction; its result is never read.
-        WWW guery = new WWW(url);
+        WWW request = new WWW(url);
     }
     #endregion
     #region Unclassed public methods.
@@ -158,8 +158,7 @@ public static class GoogleAnalyticsHelper
         System.TimeSpan sinceJan_1_1970 = now.Subtract(resultBefore);
         // Counts whole seconds from local time, unlike the UTC timestamp used in utmp, e.g. 1 day
         // 2 h 3 min 4 s gives 93784.
-        long time = (((sinceJan_1_1970.Days * 24 + sinceJan_1_1970.Hours) * 60 + sinceJan_1_1970.Minutes) * 60) + sinceJan_1_1970.Seconds;
-        return time;
+        return (((sinceJan_1_1970.Days * 24 + sinceJan_1_1970.Hours) * 60 + sinceJan_1_1970.Minutes) * 60) + sinceJan_1_1970.Seconds;
     }
     #endregion
 }
