@@ -82,9 +82,9 @@ public UnityEngine.SocialPlatforms.IUserProfile[] UserList(){
 		while(isLoggingOn)
 			yield return null;
 		isLoggingOn = true;
-			WWW distWWW = new WWW("http://stats.example/api");
-			yield return distWWW;
-			if(distWWW.error == null)
+			WWW request = new WWW("http://stats.example/api");
+			yield return request;
+			if(request.error == null)
 				authenticated = true;
 			else
 				authenticated = false;
@@ -143,19 +143,19 @@ public UnityEngine.SocialPlatforms.IUserProfile[] UserList(){
 		bool success = false;
 		if(authenticated)
 		{
-			WWWForm getDist = new WWWForm();
-			getDist.AddField("action", "postscore");
-			getDist.AddField("name", localUser.userName);
-			getDist.AddField("distance", distance);
-			getDist.AddField("coins", coins);
-			getDist.AddField("deviceid", SystemInfo.deviceUniqueIdentifier);
+			WWWForm form = new WWWForm();
+			form.AddField("action", "postscore");
+			form.AddField("name", localUser.userName);
+			form.AddField("distance", distance);
+			form.AddField("coins", coins);
+			form.AddField("deviceid", SystemInfo.deviceUniqueIdentifier);
 			string ts = (DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0)).TotalSeconds+string.Empty;
-			getDist.AddField("ts", ts);
+			form.AddField("ts", ts);
 			string hash = Md5Sum(localUser.userName+":"+SystemInfo.deviceUniqueIdentifier+":"+coins+":"+distance+":"+ts);
-			getDist.AddField("hash", hash);
-			WWW distWWW = new WWW("http://stats.example/api", getDist);
-			yield return distWWW;
-			if(distWWW.error == null)
+			form.AddField("hash", hash);
+			WWW request = new WWW("http://stats.example/api", form);
+			yield return request;
+			if(request.error == null)
 			{
 				SaveInt("statsToSubmit", 0);
 				success = true;
@@ -185,18 +185,18 @@ public UnityEngine.SocialPlatforms.IUserProfile[] UserList(){
 		while(isBlocking)
 			yield return null;
 		isBlocking = true;
-		WWWForm getDist = new WWWForm();
-		getDist.AddField("action", "postscore");
-		getDist.AddField("name", localUser.userName);
-		getDist.AddField("distance", distance);
-		getDist.AddField("coins", 0);
-		getDist.AddField("deviceid", SystemInfo.deviceUniqueIdentifier);
+		WWWForm form = new WWWForm();
+		form.AddField("action", "postscore");
+		form.AddField("name", localUser.userName);
+		form.AddField("distance", distance);
+		form.AddField("coins", 0);
+		form.AddField("deviceid", SystemInfo.deviceUniqueIdentifier);
 		string ts = (DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0)).TotalSeconds+string.Empty;
-		getDist.AddField("ts", ts);
+		form.AddField("ts", ts);
 		string hash = Md5Sum(localUser.userName+":"+SystemInfo.deviceUniqueIdentifier+":"+0+":"+distance+":"+ts);
-		getDist.AddField("hash", hash);
-		WWW distWWW = new WWW("http://stats.example/api", getDist);
-		yield return distWWW;
+		form.AddField("hash", hash);
+		WWW request = new WWW("http://stats.example/api", form);
+		yield return request;
 		isBlocking = false;
 	}
 	private IEnumerator SubmitCoinsAtomic(int coins)
@@ -204,18 +204,18 @@ public UnityEngine.SocialPlatforms.IUserProfile[] UserList(){
 		while(isBlocking)
 			yield return null;
 		isBlocking = true;
-		WWWForm getDist = new WWWForm();
-		getDist.AddField("action", "postscore");
-		getDist.AddField("name", localUser.userName);
-		getDist.AddField("distance", 0);
-		getDist.AddField("coins", coins);
-		getDist.AddField("deviceid", SystemInfo.deviceUniqueIdentifier);
+		WWWForm form = new WWWForm();
+		form.AddField("action", "postscore");
+		form.AddField("name", localUser.userName);
+		form.AddField("distance", 0);
+		form.AddField("coins", coins);
+		form.AddField("deviceid", SystemInfo.deviceUniqueIdentifier);
 		string ts = (DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0)).TotalSeconds+string.Empty;
-		getDist.AddField("ts", ts);
+		form.AddField("ts", ts);
 		string hash = Md5Sum(localUser.userName+":"+SystemInfo.deviceUniqueIdentifier+":"+coins+":"+0+":"+ts);
-		getDist.AddField("hash", hash);
-		WWW distWWW = new WWW("http://stats.example/api", getDist);
-		yield return distWWW;
+		form.AddField("hash", hash);
+		WWW request = new WWW("http://stats.example/api", form);
+		yield return request;
 		isBlocking = false;
 	}
 	public void GetDistances(){
@@ -229,18 +229,18 @@ public UnityEngine.SocialPlatforms.IUserProfile[] UserList(){
 			yield return null;
 		isBlocking = true;
 		distanceLeaderboard.Clear();
-		WWWForm getDist = new WWWForm();
-		getDist.AddField("action", "getdist");
+		WWWForm form = new WWWForm();
+		form.AddField("action", "getdist");
 		
-		WWW distWWW = new WWW("http://stats.example/api", getDist);
-		yield return distWWW;
-		if(distWWW.error == null)
+		WWW request = new WWW("http://stats.example/api", form);
+		yield return request;
+		if(request.error == null)
 		{		
 			// A reply that is not the expected JSON is taken as a failed request.
 			try
 			{
 				// fix for dictionary problems in AOT
-				JsonReader reader = new JsonReader( distWWW.text );
+				JsonReader reader = new JsonReader( request.text );
 				Dictionary<string,object> tDict = (Dictionary<string,object>)reader.Deserialize();
 				if (tDict.ContainsKey ("success") && (bool)tDict ["success"] == true &&
 					tDict.ContainsKey ("result")) {
@@ -265,17 +265,17 @@ public UnityEngine.SocialPlatforms.IUserProfile[] UserList(){
 			yield return null;
 		isBlocking = true;
 		coinsLeaderboard.Clear();
-		WWWForm getDist = new WWWForm();
-		getDist.AddField("action", "getcoins");
+		WWWForm form = new WWWForm();
+		form.AddField("action", "getcoins");
 		
-		WWW distWWW = new WWW("http://stats.example/api", getDist);
-		yield return distWWW;
-		if(distWWW.error == null)
+		WWW request = new WWW("http://stats.example/api", form);
+		yield return request;
+		if(request.error == null)
 		{		
 			try
 			{
 				// fix for dictionary problems in AOT
-				JsonReader reader = new JsonReader( distWWW.text );
+				JsonReader reader = new JsonReader( request.text );
 				Dictionary<string,object> tDict = (Dictionary<string,object>)reader.Deserialize();
 				if (tDict.ContainsKey ("success") && (bool)tDict ["success"] == true &&
 					tDict.ContainsKey ("result")) {
@@ -304,18 +304,18 @@ public UnityEngine.SocialPlatforms.IUserProfile[] UserList(){
 			yield return null;
 		isBlocking = true;
 		userList.Clear();
-		WWWForm getDist = new WWWForm();
-		getDist.AddField("action", "getdist");
+		WWWForm form = new WWWForm();
+		form.AddField("action", "getdist");
 		
-		WWW distWWW = new WWW("http://stats.example/api", getDist);
-		yield return distWWW;
+		WWW request = new WWW("http://stats.example/api", form);
+		yield return request;
 		
-		if(distWWW.error == null)
+		if(request.error == null)
 		{		
 			try
 			{
 				// fix for dictionary problems in AOT
-				JsonReader reader = new JsonReader( distWWW.text );
+				JsonReader reader = new JsonReader( request.text );
 				Dictionary<string,object> tDict = (Dictionary<string,object>)reader.Deserialize();
 				if (tDict.ContainsKey ("success") && (bool)tDict ["success"] == true &&
 					tDict.ContainsKey ("result")) {
@@ -330,18 +330,18 @@ public UnityEngine.SocialPlatforms.IUserProfile[] UserList(){
 			{
 			}
 		}
-		getDist = new WWWForm();
-		getDist.AddField("action", "getcoins");
+		form = new WWWForm();
+		form.AddField("action", "getcoins");
 		
-		distWWW = new WWW("http://stats.example/api", getDist);
-		yield return distWWW;
+		request = new WWW("http://stats.example/api", form);
+		yield return request;
 		
-		if(distWWW.error == null)
+		if(request.error == null)
 		{		
 			try
 			{
 				// fix for dictionary problems in AOT
-				JsonReader reader = new JsonReader( distWWW.text );
+				JsonReader reader = new JsonReader( request.text );
 				Dictionary<string,object> tDict = (Dictionary<string,object>)reader.Deserialize();
 				if (tDict.ContainsKey ("success") && (bool)tDict ["success"] == true &&
 					tDict.ContainsKey ("result")) {
