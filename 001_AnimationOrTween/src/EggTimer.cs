@@ -56,9 +56,7 @@ public class EggTimer {
 			}
 		}
 
-		bool tickingNow = ticking;
-
-		justFinished = wasTicking && !tickingNow;
+		justFinished = wasTicking && !ticking;
 	}
 
 	public void AddTime(float time) {

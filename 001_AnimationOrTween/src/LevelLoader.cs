@@ -19,7 +19,6 @@ public class LevelLoader : MonoBehaviour
 	private IEnumerator Load()
 	{
 		// The scene name must match a scene in the build settings.
-		AsyncOperation load  = Application.LoadLevelAsync("IRT_01");
-		yield return load;
+		yield return Application.LoadLevelAsync("IRT_01");
 	}
 }

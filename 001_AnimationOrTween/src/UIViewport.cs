@@ -27,13 +27,13 @@ public class UIViewport : MonoBehaviour
 	{
 		if (topLeft != null && bottomRight != null)
 		{
-			Vector3 offsetMin = sourceCamera.WorldToScreenPoint(topLeft.position);
-			Vector3 offsetMax = sourceCamera.WorldToScreenPoint(bottomRight.position);
+			Vector3 topLeftScreen = sourceCamera.WorldToScreenPoint(topLeft.position);
+			Vector3 bottomRightScreen = sourceCamera.WorldToScreenPoint(bottomRight.position);
 			
 			// Screen-space y grows upward, so bottom-right's y is the lower edge and top-left
 			// minus bottom-right is the height. Dividing by screen size gives 0..1 viewport units.
-			Rect rect = new Rect(offsetMin.x / Screen.width, offsetMax.y / Screen.height,
-				(offsetMax.x - offsetMin.x) / Screen.width, (offsetMin.y - offsetMax.y) / Screen.height);
+			Rect rect = new Rect(topLeftScreen.x / Screen.width, bottomRightScreen.y / Screen.height,
+				(bottomRightScreen.x - topLeftScreen.x) / Screen.width, (topLeftScreen.y - bottomRightScreen.y) / Screen.height);
 			
 			// Ortho size follows the rect's share of the screen. With fullSize 1 and a rect half
 			// the screen tall, the size is 0.5.

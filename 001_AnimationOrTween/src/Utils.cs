@@ -23,7 +23,7 @@ public class Utils : MonoBehaviour {
 	}
     	
 	/// <summary>
-	/// Returns the string converted to current_money notation from raw currency
+	/// Returns the string converted to currency notation from raw currency
 	/// e.g. $100,000
 	/// </summary>
 	/// <returns>
