@@ -1,4 +1,4 @@
-// The host's levels built once inside this process, for what shows only inside it: the camera and effects (G18), a coin pack
+// The host's levels built once inside this process, for what shows only inside it: the camera and effects, a coin pack
 // paid by the test's own call, the device-key cipher, and rules of the game that need the level.
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
-// The game's jobs that start from the main menu: start-up, settings, store, links and saved data (G1, G2, G12, G15, G17).
+// The game's jobs that start from the main menu: start-up, settings, store, links and saved data.
 using Xunit;
 
 public class MenuTests

@@ -1,4 +1,4 @@
-// The game's jobs that happen in a run: tutorial, driving, road, pickups, obstacles, pause, end screen and sound (G3-G11, G16).
+// The game's jobs that happen in a run: tutorial, driving, road, pickups, obstacles, pause, end screen and sound.
 using System.IO;
 using Xunit;
 

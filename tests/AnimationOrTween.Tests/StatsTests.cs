@@ -1,4 +1,4 @@
-// The leaderboard and analytics jobs, with the host under http_proxy pointing at the stats stand-in (G13, G14), and at a
+// The leaderboard and analytics jobs, with the host under http_proxy pointing at the stats stand-in, and at a
 // server whose user lists come back malformed.
 using System;
 using System.Diagnostics;

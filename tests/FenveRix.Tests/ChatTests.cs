@@ -1,4 +1,4 @@
-// Jobs C1-C10 of the chat library, run through BrinonoCommunity, AutoLogin and Jid against the prosody the tests start.
+// The chat library's jobs, run through BrinonoCommunity, AutoLogin and Jid against the prosody the tests start.
 using System;
 using System.IO;
 using System.Threading;
