@@ -48,7 +48,7 @@ public class LevelTests : IClassFixture<Level>
     }
 
     [Fact]
-    public void G18_ChaseCameraTrailerViewportAndEffectsFollowTheRun()
+    public void ChaseCameraTrailerViewportAndEffectsFollowTheRun()
     {
         // With an item to offer, the selector's render handler turns its widgets and collider on.
         PlayerPrefs.SetInt("HeadStart_rank", 1);
@@ -119,7 +119,7 @@ public class LevelTests : IClassFixture<Level>
     }
 
     [Fact]
-    public void G17_DataProtectorEncryptsWithTheDeviceKey()
+    public void DataProtectorEncryptsWithTheDeviceKey()
     {
         string secret = DataProtector.Encrypt("money=4567");
         Assert.NotEqual("money=4567", secret);

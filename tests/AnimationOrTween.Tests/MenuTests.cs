@@ -4,7 +4,7 @@ using Xunit;
 public class MenuTests
 {
     [Fact]
-    public void G1_StartupLoadsTheMainLevelAndTheMenuShowsSavedStats()
+    public void StartupLoadsTheMainLevelAndTheMenuShowsSavedStats()
     {
         using (var s = new Session(Session.NewPrefs("submitDistance", 321, "money", 4567, "GoldRush", 1, "GoldRush_rank", 2)))
         {
@@ -23,7 +23,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void G2_SoundTogglesChangeVolumesAndPersist()
+    public void SoundTogglesChangeVolumesAndPersist()
     {
         string prefs;
         using (var s = new Session())
@@ -47,7 +47,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void G12_StoreSellsCharactersRanksAndItemsAndRefusesWhatCannotBeBought()
+    public void StoreSellsCharactersRanksAndItemsAndRefusesWhatCannotBeBought()
     {
         using (var s = new Session(Session.NewPrefs("money", 200000, "DoubleCoins", 1, "DoubleCoins_rank", 99)))
         {
@@ -94,7 +94,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void G15_LinksOpenTheirPages()
+    public void LinksOpenTheirPages()
     {
         using (var s = new Session())
         {
@@ -107,7 +107,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void G17_PurchasesSettingsAndNicknameSurviveARestart()
+    public void PurchasesSettingsAndNicknameSurviveARestart()
     {
         string prefs;
         using (var s = new Session(Session.NewPrefs("money", 101000, "completedTutorial", 1)))

@@ -14,7 +14,7 @@ public class RunTests
     }
 
     [Fact]
-    public void G3_FirstRunIsTheTutorialAndTheNextOffersTheSelector()
+    public void FirstRunIsTheTutorialAndTheNextOffersTheSelector()
     {
         string prefs;
         using (var s = new Session())
@@ -46,7 +46,7 @@ public class RunTests
     }
 
     [Fact]
-    public void G4_TheTruckSpeedsUpSteersBoostsAndStaysOnTheTile()
+    public void TheTruckSpeedsUpSteersBoostsAndStaysOnTheTile()
     {
         using (var s = new Session(Played()))
         {
@@ -69,7 +69,7 @@ public class RunTests
     }
 
     [Fact]
-    public void G5_TheRoadGoesOnThroughForksIntoHarderTilesWithNotifications()
+    public void TheRoadGoesOnThroughForksIntoHarderTilesWithNotifications()
     {
         using (var s = new Session(Played("realPrevRunDistance", 300)))
         {
@@ -88,7 +88,7 @@ public class RunTests
     }
 
     [Fact]
-    public void G6_CoinsAndGemsAreCountedWithTheMultiplier()
+    public void CoinsAndGemsAreCountedWithTheMultiplier()
     {
         using (var s = new Session(Played("SingleUsePickedUp", 2)))
         {
@@ -106,7 +106,7 @@ public class RunTests
     }
 
     [Fact]
-    public void G7_ABoughtPowerUpIsPickedUpAndEndsInRewardTiles()
+    public void ABoughtPowerUpIsPickedUpAndEndsInRewardTiles()
     {
         using (var s = new Session(Played("money", 1000)))
         {
@@ -126,7 +126,7 @@ public class RunTests
     }
 
     [Fact]
-    public void G8_SingleUseItemsAreBoughtOfferedPickedUpAndCarriedOver()
+    public void SingleUseItemsAreBoughtOfferedPickedUpAndCarriedOver()
     {
         string prefs;
         using (var s = new Session(Played("money", 1600, "GoldRush", 1, "GoldRush_rank", 1, "SingleUseChance", 100)))
@@ -151,7 +151,7 @@ public class RunTests
     }
 
     [Fact]
-    public void G9_CrashesUseTheToolKitThenKillAndLeftLanesAreDeadly()
+    public void CrashesUseTheToolKitThenKillAndLeftLanesAreDeadly()
     {
         using (var s = new Session(Played("ToolKit", 1, "ToolKit_rank", 1)))
         {
@@ -181,7 +181,7 @@ public class RunTests
     }
 
     [Fact]
-    public void G10_PauseResumeRestartAndBackToTheMenu()
+    public void PauseResumeRestartAndBackToTheMenu()
     {
         using (var s = new Session(Played()))
         {
@@ -207,7 +207,7 @@ public class RunTests
     }
 
     [Fact]
-    public void G11_TheEndScreenBanksTheCoinsAndComparesWithTheBest()
+    public void TheEndScreenBanksTheCoinsAndComparesWithTheBest()
     {
         using (var s = new Session(Played("money", 600, "submitDistance", 50)))
         {
@@ -236,7 +236,7 @@ public class RunTests
     }
 
     [Fact]
-    public void G16_MusicAndEffectsFollowTheGameAndAForkSlowsTimeDown()
+    public void MusicAndEffectsFollowTheGameAndAForkSlowsTimeDown()
     {
         using (var s = new Session(Played()))
         {

@@ -61,7 +61,7 @@ public class StatsTests : IDisposable
     }
 
     [Fact]
-    public void G13_ScoresArePostedOrKeptPendingAndBoardsAndRivalComeFromTheServer()
+    public void ScoresArePostedOrKeptPendingAndBoardsAndRivalComeFromTheServer()
     {
         string aliceDistance;
         using (var s = new Session(Player("alice"), proxy))
@@ -161,7 +161,7 @@ public class StatsTests : IDisposable
     }
 
     [Fact]
-    public void G14_AppStartRunStartRunEndAndAppEndReachAnalytics()
+    public void AppStartRunStartRunEndAndAppEndReachAnalytics()
     {
         using (var s = new Session(Player("dave"), proxy))
         {

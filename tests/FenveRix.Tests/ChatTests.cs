@@ -49,7 +49,7 @@ public class ChatTests
     }
 
     [Fact]
-    public void C1_LogOn()
+    public void LogOnSucceedsOrRefusesAWrongPassword()
     {
         string alice = Name("c1a");
         Register(alice).B.ProxyLogOff();
@@ -66,7 +66,7 @@ public class ChatTests
     }
 
     [Fact]
-    public void C2_Register()
+    public void RegisterLogsOnOrRefusesATakenName()
     {
         string bob = Name("c2b");
         Chat chat = Register(bob);
@@ -80,7 +80,7 @@ public class ChatTests
     }
 
     [Fact]
-    public void C3_RosterAndLookups()
+    public void RosterAndLookups()
     {
         string alice = Name("c3a"), bob = Name("c3b");
         Register(alice).B.ProxyAddUserToRoster(bob + "@localhost", "");
@@ -99,7 +99,7 @@ public class ChatTests
     }
 
     [Fact]
-    public void C4_Presence()
+    public void Presence()
     {
         string alice = Name("c4a"), bob = Name("c4b");
         Befriended(alice, bob);
@@ -115,7 +115,7 @@ public class ChatTests
     }
 
     [Fact]
-    public void C5_Messages()
+    public void Messages()
     {
         string alice = Name("c5a"), bob = Name("c5b");
         Chat a = Register(alice), b = Register(bob);
@@ -126,7 +126,7 @@ public class ChatTests
     }
 
     [Fact]
-    public void C6_Subscriptions()
+    public void Subscriptions()
     {
         string alice = Name("c6a"), bob = Name("c6b");
         Chat a = Register(alice), b = Register(bob);
@@ -157,7 +157,7 @@ public class ChatTests
     }
 
     [Fact]
-    public void C7_ConnectionEvents()
+    public void ConnectionEvents()
     {
         string alice = Name("c7a");
         Chat chat = Register(alice);
@@ -183,7 +183,7 @@ public class ChatTests
     }
 
     [Fact]
-    public void C8_DebugStreamText()
+    public void DebugStreamText()
     {
         Chat chat = new Chat(true);
         chat.B.ProxyLogOn(Name("c8a"), "pw");
@@ -200,7 +200,7 @@ public class ChatTests
     }
 
     [Fact]
-    public void C9_AutoLoginFile()
+    public void AutoLoginFile()
     {
         AutoLogin saved = new AutoLogin("key one");
         saved.SetFilePath(Path.GetTempFileName(), false);
@@ -225,7 +225,7 @@ public class ChatTests
     }
 
     [Fact]
-    public void C10_JidForms()
+    public void JidForms()
     {
         Jid jid = new Jid("bob@localhost/pc");
         Assert.Equal("bob|localhost|pc", jid.GetName() + "|" + jid.GetDomain() + "|" + jid.GetResource());
